@@ -38,6 +38,7 @@ public class SongSelector : MonoBehaviour
         highscoreText = GetComponentInChildren<ScalableGUIText>();
 
         songs = mapScanner.GetSongEntries();
+        mapScanner.AudioClipLoaded += mapScanner_AudioClipLoaded;
 
         songEntries = new SongEntry[5];
         songEntries[0] = null;
