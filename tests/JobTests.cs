@@ -17,7 +17,6 @@ public class JobTests : ClickableGUITexture.OnClickListener
         clicked = sender;
     }
 
-    // Empties the engine, then loads the example's title on its sample songs with no highscores yet.
     static void Clear()
     {
         foreach (Transform t in Object.FindObjectsOfType<Transform>())
@@ -27,6 +26,7 @@ public class JobTests : ClickableGUITexture.OnClickListener
         Engine.Step();
     }
 
+    // Empties the engine, then loads the example's title on its sample songs with no highscores yet.
     static MapScanner.SongEntry[] StartTitle(bool internalSongs)
     {
         Clear();

@@ -75,7 +75,7 @@ namespace UnityEngine
 
         static IEnumerable<Component> Live()
         {
-            return objects.SelectMany(o => o.components).Where(c => !c.destroyed);
+            return objects.Where(o => !o.destroyed).SelectMany(o => o.components);
         }
 
         // The most derived method of that name, whatever its access; an exception is logged, as the engine does.

@@ -7,7 +7,6 @@ namespace UnityEngine
     public class Object
     {
         string objectName;
-        internal bool destroyed;
 
         public virtual string name
         {
@@ -21,11 +20,11 @@ namespace UnityEngine
             return ((GameObject)original).Clone(null);
         }
 
-        // Marks the object and, for a GameObject, its children; the engine removes them at the frame's end.
+        // Only GameObjects are destroyed by the project: with their children, they get no more frames
+        // and leave the scene at the frame's end.
         public static void Destroy(Object obj)
         {
-            GameObject gameObject = obj as GameObject;
-            foreach (Object o in gameObject != null ? Component.Tree(gameObject).Cast<Object>() : new[] { obj })
+            foreach (GameObject o in Component.Tree((GameObject)obj))
             {
                 o.destroyed = true;
             }
@@ -56,7 +55,7 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool kept;
+        internal bool kept, destroyed;
 
         public GameObject(string name)
         {
