@@ -81,8 +81,8 @@ public class FittingGUIText: MonoBehaviour {
 
     if(firstFitted.Length < Text.Length) {
       // Replaces the last three fitting characters with the dots so the total width stays close to
-      // the fitted width. If fewer than three characters fit, Remove throws.
-      guiText.text = firstFitted.Remove(firstFitted.Length - 3) + "...";
+      // the fitted width. If fewer than three characters fit, only the dots are left.
+      guiText.text = firstFitted.Substring(0, Math.Max(firstFitted.Length - 3, 0)) + "...";
     } else {
       guiText.text = Text;
     }
@@ -126,8 +126,8 @@ public class FittingGUIText: MonoBehaviour {
   private string Split(string inStr, out string outStr) {
     string firstFitted = FirstFit(inStr);
 
-    // make sure we don't split inside a word if we don't have to
-    if(firstFitted.Length < inStr.Length) {
+    // make sure we don't split inside a word if we don't have to; if nothing fits, the rest is dropped
+    if(firstFitted.Length < inStr.Length && firstFitted.Length > 0) {
       int lastwhite = firstFitted.LastIndexOf(' ');
 
       // Wraps at the last space only if it lies in the last quarter of the fitted text. Otherwise

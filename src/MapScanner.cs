@@ -33,9 +33,8 @@ public abstract class MapScanner: MonoBehaviour {
 
     try {
       entry.Empty = false;
-      // Splits on this platform's newline only. Lines that are empty or start with "//" are
-      // skipped.
-      string[] lines = metadata.Split(new string[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Where(o => !o.StartsWith("//")).ToArray();
+      // Splits on any line ending. Lines that are empty or start with "//" are skipped.
+      string[] lines = metadata.Split(new char[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries).Where(o => !o.StartsWith("//")).ToArray();
       MetadataSection section = MetadataSection.None;
 
       List<string[]> diffs = new List<string[]>();
@@ -56,9 +55,8 @@ public abstract class MapScanner: MonoBehaviour {
         try {
           switch(section) {
             case MetadataSection.Metadata:
-              // A line such as "Title:a:b" keeps only "a", because the text after the second colon
-              // is dropped.
-              string[] split = lines[i].Split(':');
+              // A line such as "Title:a:b" keeps "a:b": only the first colon splits.
+              string[] split = lines[i].Split(new char[] { ':' }, 2);
               switch(split[0]) {
                 case "Artist" : entry.Artist = split[1]; break;
                 case "Title" : entry.Title = split[1]; break;
@@ -67,7 +65,7 @@ public abstract class MapScanner: MonoBehaviour {
               }
               break;
             case MetadataSection.Difficulties:
-              string[] pair = lines[i].Split(':');
+              string[] pair = lines[i].Split(new char[] { ':' }, 2);
               diffs.Add(pair);
               break;
             default: throw new NotSupportedException();

@@ -181,7 +181,7 @@ public class JobTests : ClickableGUITexture.OnClickListener
         Clear();
         string song = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "Assets", "Music", "a");
         Directory.CreateDirectory(song);
-        File.WriteAllText(Path.Combine(song, "meta.txt"), "// test\n[Metadata]\nArtist:Someone\nTitle:Tune:extra\nBad line\nAudiofile:a.wav\n[Other]\nArtist:Nobody\n[Difficulties]\neasy:Easy\n");
+        File.WriteAllText(Path.Combine(song, "meta.txt"), "// test\n[Metadata]\nArtist:Someone\nTitle:Tune:extra\nBad line\nAudiofile:a.wav\n[Other]\nArtist:Nobody\n[Difficulties]\neasy:Easy\n".Replace("\n", "\r\n"));
         File.WriteAllText(Path.Combine(song, "easy.txt"), "BPM:120");
         File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Assets/Music/second/second.wav"), Path.Combine(song, "a.wav"));
         Directory.CreateDirectory(Path.Combine(song, "../b"));
@@ -195,7 +195,7 @@ public class JobTests : ClickableGUITexture.OnClickListener
         Engine.Step();
         MapScanner.SongEntry[] songs = scanner.GetSongEntries().OrderBy(o => o.Title).ToArray();
         MapScanner.SongEntry entry = songs[1];
-        Assert.Equal(new[] { "Someone", "Tune", "a.wav" }, new[] { entry.Artist, entry.Title, entry.AudioFile });
+        Assert.Equal(new[] { "Someone", "Tune:extra", "a.wav" }, new[] { entry.Artist, entry.Title, entry.AudioFile });
         Assert.Equal(new[,] { { "easy", "Easy" } }, entry.Difficulties);
         Assert.Equal("BPM:120", scanner.GetDifficulty(entry, "easy"));
 
@@ -267,6 +267,15 @@ public class JobTests : ClickableGUITexture.OnClickListener
             Assert.Equal(40, fits[0].guiText.fontSize);
             Assert.Equal(new Vector2(20, 10), fits[0].guiText.pixelOffset);
             Assert.Equal(new Rect(2, 4, 60, 80), texture.GetComponent<GUITexture>().pixelInset);
+
+            foreach (FittingGUIText fit in fits)
+            {
+                fit.FittingSize = Vector2.zero;
+                fit.Text = "Hi";
+            }
+            Engine.Step();
+            Assert.Equal("...", fits[0].guiText.text);
+            Assert.Equal("", fits[1].guiText.text);
         }
         finally
         {
