@@ -20,10 +20,7 @@ public static class MInput {
 
   public static bool GetButtonDown(string buttonName) {
 
-    bool method1 = Input.GetButtonDown(buttonName);
-    bool method2 = false;
-
-    return method1 || method2;
+    return Input.GetButtonDown(buttonName);
   }
 
   private static bool InternalButtonDown(string buttonName) {
@@ -53,26 +50,24 @@ public static class MInput {
   }
 
   private static bool TouchedAt(Touch[] touches, float x, float y, float width, float height, float xOffset, float yOffset) {
-    bool touches1 = touches.Aggregate(false, (acc, curr) => {
+    return touches.Aggregate(false, (acc, curr) => {
         return acc || GetRect(x, y, width, height, xOffset, yOffset).Contains(curr.position);
         });
-
-    return touches1;
   }
 
   public static bool GetButton(string buttonName) {
-    bool method1 = Input.GetButton(buttonName);
-    bool method2 = false; 
+    bool buttonHeld = Input.GetButton(buttonName);
+    bool axisHeld = false;
 
     switch(buttonName) {
       // Axis values beyond ±0.5 count as menu button presses.
-      case "Menu Right": method2 = Input.GetAxisRaw("Menu Horizontal") > 0.5f; break;
-      case "Menu Left": method2 = Input.GetAxisRaw("Menu Horizontal") < -0.5f; break;
+      case "Menu Right": axisHeld = Input.GetAxisRaw("Menu Horizontal") > 0.5f; break;
+      case "Menu Left": axisHeld = Input.GetAxisRaw("Menu Horizontal") < -0.5f; break;
 
-      case "Menu Down": method2 = Input.GetAxisRaw("Menu Vertical") > 0.5f; break;
-      case "Menu Up": method2 = Input.GetAxisRaw("Menu Vertical") < -0.5f; break;
+      case "Menu Down": axisHeld = Input.GetAxisRaw("Menu Vertical") > 0.5f; break;
+      case "Menu Up": axisHeld = Input.GetAxisRaw("Menu Vertical") < -0.5f; break;
     }
 
-    return method1 || method2;
+    return buttonHeld || axisHeld;
   }
 }
