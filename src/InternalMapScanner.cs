@@ -12,20 +12,20 @@ public class InternalMapScanner: MapScanner {
   public override SongEntry[] GetSongEntries() {
     // When Limit is -1, every entry in Artists is used. The other arrays must be at least as long
     // as the count used.
-    int L = Limit == -1 ? Artists.Length : Limit;
-    SongEntry[] list = new SongEntry[L];
-    for(int i = 0; i < L; i ++) {
+    int count = Limit == -1 ? Artists.Length : Limit;
+    SongEntry[] list = new SongEntry[count];
+    for(int i = 0; i < count; i ++) {
       list[i] = new SongEntry { Artist = Artists[i], Title = Titles[i], Difficulties = SplitDiffs(DifficultyNames[i]), ID = i };
     }
 
     return list;
   }
 
-  private string[,] SplitDiffs(string p)
+  private string[,] SplitDiffs(string difficultyNames)
   {
     // Input of the form "a:b:c:d" becomes the pairs (b,a) and (d,c). The items are swapped and any
     // odd item at the end is dropped.
-    string[] items = p.Split(':');
+    string[] items = difficultyNames.Split(':');
     string[,] split = new string[items.Length/2, 2];
     for(int i = 0; i < items.Length/2; i ++) 
     {
