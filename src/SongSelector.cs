@@ -234,8 +234,7 @@ public class SongSelector : MonoBehaviour
 
         selectedDiff = 0;
 
-        var clip = mapScanner.GetAudioClip(songs[selectedSong]);
-        audioPlayer.Preview(clip);
+        audioPlayer.Preview(mapScanner.GetAudioClip(songs[selectedSong]));
 
         UpdateHighscore();
     }
@@ -364,8 +363,8 @@ public class SongSelector : MonoBehaviour
     void StartSong(MapScanner.SongEntry song, string diff)
     {
         // isLoading blocks further input, so OK starts only one loader until the level changes.
-        GameObject newEntry = (GameObject)Instantiate(GameLoader);
-        loader = newEntry.GetComponent<GameLoader>();
+        GameObject newLoader = (GameObject)Instantiate(GameLoader);
+        loader = newLoader.GetComponent<GameLoader>();
         loader.AudioClip = mapScanner.GetAudioClip(song);
         loader.BeatmapScript = mapScanner.GetDifficulty(song, diff);
         loader.SongID = song.ID;
@@ -381,7 +380,7 @@ public class SongSelector : MonoBehaviour
         {
             // This scans every child card each call, and it is true if any card is still
             // animating.
-            return GetComponentsInChildren<SongEntry>().Aggregate(false, (agg, curr) => agg = (agg || curr.IsAnimating));
+            return GetComponentsInChildren<SongEntry>().Aggregate(false, (agg, curr) => agg || curr.IsAnimating);
         }
     }
 }
