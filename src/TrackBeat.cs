@@ -18,8 +18,7 @@ public class TrackBeat: MonoBehaviour {
   }
 
   void CalcBeatDistance() {
-    float currTime = audioPlayer.CurrentTime;
-    float diff = Timepoint - currTime;
+    float diff = Timepoint - audioPlayer.CurrentTime;
 
     // Seconds per beat subdivision; at 120 BPM with divisor 2 this is 60/120/2 = 0.25 s.
     float beatDur = 1.0f / audioPlayer.CurrentBPM * 60 / audioPlayer.CurrentBeatDivisor;
